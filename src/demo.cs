@@ -330,8 +330,7 @@ public class demo : MonoBehaviour {
         dice.loadCurrentTables(PlayerPrefs.GetString("cTables"));
 		setActiveTable(PlayerPrefs.GetInt("active_table", 1));
 
-        // An empty saved history splits into one empty entry, not an empty list.
-        history = new List<string>(PlayerPrefs.GetString("history").Split(';'));
+        history = new List<string>(PlayerPrefs.GetString("history").Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries));
     }
 
     void Awake() {
