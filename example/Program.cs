@@ -55,8 +55,7 @@ public static class Program
 		GameObject menu = new GameObject("diceMenu");
 		menu.tag = "diceMenu";
 		diceMenu dm = menu.AddComponent<diceMenu>();
-		dm.btnFreeze = child("btnFreeze", menu);
-		dm.btnFreeze.AddComponent<UILabel>();
+		(dm.btnFreeze = child("btnFreeze", menu)).AddComponent<UILabel>();
 		(dm.btnRoll = child("btnRoll", menu)).AddComponent<UIButton>();
 		(dm.btnColor = child("btnColor", menu)).AddComponent<UIButton>();
 		foreach (GameObject o in new[] { pausdPanel, menuPanel, menu }) o.SetActiveRecursively(false);

@@ -45,7 +45,7 @@ namespace UnityEngine
 	}
 
 	public class GUIText : Component { public string text = ""; }
-	public class TextMesh : Component { public string text = ""; }
+	public class TextMesh : Component { }
 
 	public class AudioSource : Component
 	{
