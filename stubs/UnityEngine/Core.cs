@@ -16,7 +16,10 @@ namespace UnityEngine
 		public static void Destroy(Object o)
 		{
 			o.destroyed = true;
-			PlayerLoop.objects.Remove(o as GameObject);
+			GameObject g = o as GameObject;
+			if (g == null) return;
+			PlayerLoop.objects.Remove(g);
+			g.components.ForEach(c => c.destroyed = true);
 		}
 	}
 
