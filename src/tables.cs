@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -115,7 +116,7 @@ public class tables
 				string[] hex = bg.Value[0].Split(';');
 				// Add throws on a duplicate key, so this runs once per instance, from loadBGs.
 				textures.Add (bg.Key, new texture("c", "textures/bg/white"));
-				textures[bg.Key].color = new Color(float.Parse(hex[0]), float.Parse(hex[1]), float.Parse(hex[2]));
+				textures[bg.Key].color = new Color(float.Parse(hex[0], CultureInfo.InvariantCulture), float.Parse(hex[1], CultureInfo.InvariantCulture), float.Parse(hex[2], CultureInfo.InvariantCulture));
 			}
 			if (bg.Value[1] == "i")
 				textures.Add (bg.Key, new texture("i", bg.Value[0]));

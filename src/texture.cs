@@ -28,8 +28,9 @@ public class texture{
 					// Reads the file synchronously by accessing texture without waiting, then
 					// compresses it before disposing the request.
 					WWW txtFromFile = new WWW("file://" + path);
-					txtFromFile.texture.Compress(true);
-					txt = txtFromFile.texture;
+					Texture2D fileTexture = txtFromFile.texture;
+					fileTexture.Compress(true);
+					txt = fileTexture;
 					txtFromFile.Dispose();
 					break;
 			}

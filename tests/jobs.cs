@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -170,7 +171,15 @@ public class jobs
         run("quit");
         start();
         Assert.Equal("mine", game.plane.renderer.material.mainTexture.name);
+        Assert.True(((Texture2D)game.plane.renderer.material.mainTexture).compressed);
         Assert.Equal("mine;/sdcard/mine.png", game.tbl.getBGs());
+        // a locale that writes decimals with a comma still reads the colour backgrounds
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        start();
+        run("send JavaMessage menu_pressed", "send setTableBG 7");
+        CultureInfo.CurrentCulture = culture;
+        Assert.Equal(new Color(0.06f, 0.55f, 0), game.plane.renderer.material.color);
     }
 
     [Fact]

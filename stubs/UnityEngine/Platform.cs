@@ -21,7 +21,8 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		public void Compress(bool highQuality) { }
+		public bool compressed;
+		public void Compress(bool highQuality) { compressed = true; }
 	}
 
 	public static class Resources
@@ -39,8 +40,10 @@ namespace UnityEngine
 
 	public class WWW : IDisposable
 	{
-		public Texture2D texture;
-		public WWW(string url) { texture = new Texture2D { name = Path.GetFileNameWithoutExtension(new Uri(url).LocalPath) }; }
+		string url;
+		public WWW(string url) { this.url = url; }
+		// Each read makes a new texture, as Unity's does
+		public Texture2D texture { get { return new Texture2D { name = Path.GetFileNameWithoutExtension(new Uri(url).LocalPath) }; } }
 		public void Dispose() { }
 	}
 
