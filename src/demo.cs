@@ -29,8 +29,8 @@ public class demo : MonoBehaviour {
     public static float vibro_time = Time.time;
     public static float sound_time = Time.time;
 
-    private bool isPlusBtnPresssed;
-    private bool isMinusBtnPresssed;
+    private bool isPlusBtnPressed;
+    private bool isMinusBtnPressed;
 
     public static bool waiting = false;
 
@@ -505,7 +505,7 @@ public class demo : MonoBehaviour {
         if(Input.GetMouseButtonDown(0) && mode == MODE_ROLL)
         {
 
-            RaycastHit hit = onPoint2();
+            RaycastHit hit = onMenuPoint();
             if(dm.isActive()){
                 // While the die menu is open, a tap outside it only closes the menu and is not
                 // handled further.
@@ -518,24 +518,24 @@ public class demo : MonoBehaviour {
             hit = onPoint();
             if(hit.transform != null && hit.transform.tag == "button")
             {
-                GameObject die = hit.transform.gameObject;
+                GameObject button = hit.transform.gameObject;
                 
 
-                switch(die.name)
+                switch(button.name)
                 {
                   case "minus":
-                        if (!isMinusBtnPresssed)
+                        if (!isMinusBtnPressed)
                         {
                             dice.removeDie();
-                            StartCoroutine(btnPress(die.name));
+                            StartCoroutine(btnPress(button.name));
 							if(!waiting) StartCoroutine("Results");
                         }
                         break;
                   case "plus":            
-                        if (!isPlusBtnPresssed)
+                        if (!isPlusBtnPressed)
                         {
                             dice.addDie("d6p-" + Dice2.color);
-                            StartCoroutine(btnPress(die.name));
+                            StartCoroutine(btnPress(button.name));
 							if(!waiting) StartCoroutine("Results");
                         }
                         break;
@@ -549,8 +549,8 @@ public class demo : MonoBehaviour {
         }
         else if(Input.GetMouseButtonUp(0) && mode == MODE_ROLL && !dm.isActive())
         {
-            if(isPlusBtnPresssed) StartCoroutine(btnRelease("plus"));
-            if(isMinusBtnPresssed) StartCoroutine(btnRelease("minus"));
+            if(isPlusBtnPressed) StartCoroutine(btnRelease("plus"));
+            if(isMinusBtnPressed) StartCoroutine(btnRelease("minus"));
             
             Vector2 touchDist = new Vector2(Input.mousePosition.x, Input.mousePosition.y) - touchStartPos;
             float touchTm = Time.time - touchStartTime;
@@ -652,11 +652,11 @@ public class demo : MonoBehaviour {
         }
     }
     
-    private IEnumerator btnPress(string bntName)
+    private IEnumerator btnPress(string btnName)
     {
         int steps = 1;
 
-        if(bntName == "plus")
+        if(btnName == "plus")
         {
             GameObject btn = GameObject.Find("plus");
             float dx = 0.05f;
@@ -667,10 +667,10 @@ public class demo : MonoBehaviour {
                 yield return new WaitForSeconds(0.001f);
             }
 
-            isPlusBtnPresssed = true;
+            isPlusBtnPressed = true;
         }
 
-        if(bntName == "minus")
+        if(btnName == "minus")
         {
             GameObject btn = GameObject.Find("minus");
             float dx = 0.05f;
@@ -681,15 +681,15 @@ public class demo : MonoBehaviour {
                 yield return new WaitForSeconds(0.001f);
             }
             
-            isMinusBtnPresssed = true;
+            isMinusBtnPressed = true;
         }
 
     }
 
-    private IEnumerator btnRelease(string bntName)
+    private IEnumerator btnRelease(string btnName)
     {
         int steps = 1;
-        if(bntName == "plus")
+        if(btnName == "plus")
         {
             GameObject btn = GameObject.Find("plus");
 
@@ -701,10 +701,10 @@ public class demo : MonoBehaviour {
                 yield return new WaitForSeconds(0.001f);
             }
 
-            isPlusBtnPresssed = false;
+            isPlusBtnPressed = false;
         }
         
-        if(bntName == "minus")
+        if(btnName == "minus")
         {
             GameObject btn = GameObject.Find("minus");
             float dx = -0.05f;
@@ -715,7 +715,7 @@ public class demo : MonoBehaviour {
                 yield return new WaitForSeconds(0.001f);
             }   
             
-            isMinusBtnPresssed = false;
+            isMinusBtnPressed = false;
         }
  
     }
@@ -738,7 +738,7 @@ public class demo : MonoBehaviour {
         return hit;
     }
 
-    RaycastHit onPoint2(){
+    RaycastHit onMenuPoint(){
         // Uses the scene object named "Camera", so the die menu can be hit-tested apart from the
         // roll camera.
         var camara = (GameObject) GameObject.Find("Camera");
@@ -760,7 +760,7 @@ public class demo : MonoBehaviour {
         tbl.setTableBG(bgName);
     }
     
-    RaycastHit onPoint4(){
+    RaycastHit onMainCameraPoint(){
         Vector3 vec = Input.mousePosition;
         RaycastHit hit = new RaycastHit();
         Ray ray = Camera.main.ScreenPointToRay(vec);

@@ -19,13 +19,13 @@ public class diceMenu : MonoBehaviour
         btnColor.GetComponent<UIButton>().defaultColor = Color.white;
     }
 
-    public void showMenu(Vector3 imp, bool isFrozen)
+    public void showMenu(Vector3 screenPos, bool isFrozen)
     {
         scale = 526 / (float)Screen.height;
         gameObject.SetActiveRecursively(true);
         // Maps the screen point to the menu's local space, origin at screen centre; at height 526
         // and width 1000, a tap at (900,300) gives (385,37,-4).
-        pos = scale * (new Vector3(imp.x - Screen.width / 2, imp.y - Screen.height / 2, -4)) + offset;
+        pos = scale * (new Vector3(screenPos.x - Screen.width / 2, screenPos.y - Screen.height / 2, -4)) + offset;
 
         // Clamps x to the screen's half-width in local units so the menu stays on screen
         // horizontally; y is not clamped.
