@@ -553,7 +553,6 @@ public class demo : MonoBehaviour {
             if(isMinusBtnPressed) StartCoroutine(btnRelease("minus"));
             
             Vector2 touchDist = new Vector2(Input.mousePosition.x, Input.mousePosition.y) - touchStartPos;
-            float touchTm = Time.time - touchStartTime;
 
             if(selname != null && !useFreeze)
             {
@@ -638,8 +637,7 @@ public class demo : MonoBehaviour {
                 if(touchDist.sqrMagnitude>1000)
                 {
                     GameObject dl = GameObject.Find(selname);
-                    Vector3 aa = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, rollCamera.transform.localPosition.y));
-                    dl.transform.localPosition = aa;
+                    dl.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, rollCamera.transform.localPosition.y));
                     return;
                 }
             }
@@ -721,8 +719,6 @@ public class demo : MonoBehaviour {
     }
 
     RaycastHit onPoint(){
-        var camara = rollCamera;
-
         // The floor and top wall are turned off during the raycast so it can reach the dice and
         // buttons under them. Both are restored before returning.
         if(floor != null) floor.active = false;
@@ -731,7 +727,7 @@ public class demo : MonoBehaviour {
         if(Input.touchCount > 0) vec = Input.touches[0].position;
         else vec = Input.mousePosition;
         RaycastHit hit = new RaycastHit();
-        Ray ray = camara.camera.ScreenPointToRay(vec);
+        Ray ray = rollCamera.camera.ScreenPointToRay(vec);
         Physics.Raycast(ray, out hit);
         if(floor != null) floor.active = true;
         if(wall3 != null) wall3.active = true;
@@ -741,7 +737,7 @@ public class demo : MonoBehaviour {
     RaycastHit onMenuPoint(){
         // Uses the scene object named "Camera", so the die menu can be hit-tested apart from the
         // roll camera.
-        var camara = (GameObject) GameObject.Find("Camera");
+        var menuCamera = GameObject.Find("Camera");
 
         if(floor != null) floor.active = false;
         if(wall3 != null) wall3.active = false;
@@ -749,7 +745,7 @@ public class demo : MonoBehaviour {
         if(Input.touchCount > 0) vec = Input.touches[0].position;
         else vec = Input.mousePosition;
         RaycastHit hit = new RaycastHit();
-        Ray ray = camara.camera.ScreenPointToRay(vec);
+        Ray ray = menuCamera.camera.ScreenPointToRay(vec);
         Physics.Raycast(ray, out hit);
         if(floor != null) floor.active = true;
         if(wall3 != null) wall3.active = true;
@@ -839,14 +835,11 @@ public class demo : MonoBehaviour {
   		int total = 0;
         for(int i = 0; i < Dice.dGroups.Count; i++)
         {
-        	string[] dGroup = ((string)Dice.dGroups[i]).Split(';');
 
   		    int grSumm = 0;
-            string gMod = String.Empty;
   	        int n = 0;
             List<string> s = new List<string>();
             List<int> v = new List<int>();
-  		    int nn = 0;
             foreach(KeyValuePair<string, RollingDie> rDie in Dice.diceList) {
 
                 
@@ -873,7 +866,6 @@ public class demo : MonoBehaviour {
             }
             // Groups with no counted dice add nothing to the total.
             if(n == 0) continue;
-            string res = n.ToString();
 
 		    grSumm = v.Sum();
             total += grSumm;
