@@ -113,10 +113,10 @@ public class tables
 			// r;g;b in 0 to 1.
 			if (bg.Value[1] == "c")
 			{
-				string[] hex = bg.Value[0].Split(';');
+				string[] rgb = bg.Value[0].Split(';');
 				// Add throws on a duplicate key, so this runs once per instance, from loadBGs.
 				textures.Add (bg.Key, new texture("c", "textures/bg/white"));
-				textures[bg.Key].color = new Color(float.Parse(hex[0], CultureInfo.InvariantCulture), float.Parse(hex[1], CultureInfo.InvariantCulture), float.Parse(hex[2], CultureInfo.InvariantCulture));
+				textures[bg.Key].color = new Color(float.Parse(rgb[0], CultureInfo.InvariantCulture), float.Parse(rgb[1], CultureInfo.InvariantCulture), float.Parse(rgb[2], CultureInfo.InvariantCulture));
 			}
 			if (bg.Value[1] == "i")
 				textures.Add (bg.Key, new texture("i", bg.Value[0]));
@@ -160,14 +160,14 @@ public class tables
 	//get state of saved backgrounds
 	public string getBGs()
 	{
-		List<string> tablesList = new List<string>();
+		List<string> bgList = new List<string>();
 		foreach(KeyValuePair<string, texture> tuple in textures)
 		{
 			// Only custom backgrounds are saved; built-in ones are rebuilt by loadDefaultTextures.
 			if (tuple.Value.type == "custom")
-				tablesList.Add(tuple.Key+";"+ tuple.Value.path);
+				bgList.Add(tuple.Key+";"+ tuple.Value.path);
 		}
-		return string.Join("|", tablesList.ToArray());
+		return string.Join("|", bgList.ToArray());
 	}
 
 	//load state of saved background
@@ -175,16 +175,16 @@ public class tables
 	{
 		// Built-ins load first so a saved custom entry cannot take a built-in key.
 		loadDefaultTextures ();
-		string[] tablesList = BGs.Split('|');
-		if (tablesList.Length == 0 || tablesList [0] == string.Empty)
+		string[] bgList = BGs.Split('|');
+		if (bgList.Length == 0 || bgList [0] == string.Empty)
 			return;
 
-		for (int i=0; i<tablesList.Length; i++) 
+		for (int i=0; i<bgList.Length; i++) 
 		{
-			string[] table = tablesList[i].Split(';');
-			if(!textures.ContainsKey(table[0]))
+			string[] bg = bgList[i].Split(';');
+			if(!textures.ContainsKey(bg[0]))
 			{
-				textures.Add(table[0], new texture("custom", table[1]));
+				textures.Add(bg[0], new texture("custom", bg[1]));
 			}
 		}
 	}
